@@ -1,0 +1,9 @@
+using System;
+
+namespace CMPTEditor.CustomEventArgs
+{
+    public class VaultSelectedEventArgs : EventArgs
+    {
+        public string VaultGuid { get; set; }
+    }
+}
