@@ -1,5 +1,5 @@
 // Stand-in for the host's component library API (ComponentLib): the template interfaces the
-// plug-in calls. ComponentTemplate, TemplateSection and TemplateRow implement them.
+// plug-in calls. ComponentTemplate, TemplateSection, TemplateRow and TemplateRowList implement them.
 namespace ComponentLib
 {
     public interface IComponentLibraryManager

@@ -838,10 +838,10 @@ namespace CMPTEditor.Source_Code
                         throw new Exception("Invalid file extension.");
                     }
 
+                // Loads and imports both change the path used for the info-file vault lookup.
+                this.currentFilePath = filePath;
                 if (import)
                 {
-                    // Imports also change the path used for the info-file vault lookup.
-                    this.currentFilePath = filePath;
                     if (!string.IsNullOrEmpty(vaultGuid))
                     {
                         this.Template.SetVaultGUID(vaultGuid);

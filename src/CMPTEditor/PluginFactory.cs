@@ -1,0 +1,16 @@
+using CSharpPlugin;
+
+namespace CMPTEditor
+{
+    /// <summary>
+    /// The plug-in's start: the host calls it with its client and gets the server back.
+    /// </summary>
+    public class PluginFactory : IPluginFactory
+    {
+        public object InvokePluginFactory(DXP.IClient a)
+        {
+            DXP.GlobalVars.Client = a;
+            return new CMPTServer();
+        }
+    }
+}
