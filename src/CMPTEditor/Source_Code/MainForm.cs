@@ -19,6 +19,14 @@ namespace CMPTEditor.Source_Code
     public class MainForm : Form, IView
     {
         #region private variables
+        /// <summary>
+        /// Mono matches file filters case-sensitively, so each filter lists the usual spellings.
+        /// </summary>
+        private static readonly Dictionary<string, string> ImportFilters = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "cmpt", "Component template (*.CMPT)|*.cmpt;*.CMPT;*.Cmpt" },
+            { "cmplib", "Component library (*.CmpLib)|*.cmplib;*.CMPLIB;*.CmpLib" },
+        };
         private readonly ComboBox vaultComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Fill };
         private readonly ComboBox lifecycleComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Fill };
         private readonly ComboBox revisionComboBox = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Fill };
@@ -161,7 +169,7 @@ namespace CMPTEditor.Source_Code
 
         public void Import(string extenstion)
         {
-            using (var dialog = new OpenFileDialog { Filter = string.Format("*.{0}|*.{0};*.{1}", extenstion, extenstion.ToUpperInvariant()) })
+            using (var dialog = new OpenFileDialog { Filter = ImportFilters[extenstion] })
             {
                 if (dialog.ShowDialog(this) == DialogResult.OK)
                 {
@@ -172,7 +180,7 @@ namespace CMPTEditor.Source_Code
 
         public void Export()
         {
-            using (var dialog = new SaveFileDialog { Filter = "*.CMPT|*.CMPT", DefaultExt = "CMPT" })
+            using (var dialog = new SaveFileDialog { Filter = ImportFilters["cmpt"], DefaultExt = "CMPT" })
             {
                 if (dialog.ShowDialog(this) == DialogResult.OK)
                 {
