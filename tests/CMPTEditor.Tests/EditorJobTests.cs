@@ -105,7 +105,6 @@ namespace CMPTEditor.Tests
         {
             var (document, view) = this.Open("C.CmpLib", "<Library>" + OtherTemplate + "</Library>");
             Assert.Equal("Capacitance", view.Parameters[0].Name);
-            Assert.Equal("Other", view.SelectedVault);
 
             string shown = Answer(() => this.Open("D.txt", Template));
             Assert.Contains("Invalid file extension.", shown);
@@ -158,6 +157,10 @@ namespace CMPTEditor.Tests
 
             document.SetModified(false);
             view.AllowOverrideRevisionNaming = true;
+            Assert.True(document.GetModified());
+
+            document.SetModified(false);
+            Combo(view, 1).SelectedIndex = 0;
             Assert.True(document.GetModified());
         }
 

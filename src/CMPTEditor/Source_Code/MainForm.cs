@@ -196,7 +196,15 @@ namespace CMPTEditor.Source_Code
             allowOverride.Text = "Allow override";
             allowOverride.AutoSize = true;
             allowOverride.CheckedChanged += this.Control_Modified;
-            input.TextChanged += this.Control_Modified;
+            if (input is ComboBox)
+            {
+                ((ComboBox)input).SelectedIndexChanged += this.Control_Modified;
+            }
+            else
+            {
+                input.TextChanged += this.Control_Modified;
+            }
+
             header.Controls.Add(new Label { Text = caption, AutoSize = true, Anchor = AnchorStyles.Left });
             header.Controls.Add(input);
             header.Controls.Add(allowOverride);
