@@ -22,7 +22,7 @@ namespace CMPTEditor.Source_Code
         /// <summary>
         /// Mono matches file filters case-sensitively, so each filter lists the usual spellings.
         /// </summary>
-        private static readonly Dictionary<string, string> ImportFilters = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+        private static readonly Dictionary<string, string> FileFilters = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
         {
             { "cmpt", "Component template (*.CMPT)|*.cmpt;*.CMPT;*.Cmpt" },
             { "cmplib", "Component library (*.CmpLib)|*.cmplib;*.CMPLIB;*.CmpLib" },
@@ -169,7 +169,7 @@ namespace CMPTEditor.Source_Code
 
         public void Import(string extenstion)
         {
-            using (var dialog = new OpenFileDialog { Filter = ImportFilters[extenstion] })
+            using (var dialog = new OpenFileDialog { Filter = FileFilters[extenstion] })
             {
                 if (dialog.ShowDialog(this) == DialogResult.OK)
                 {
@@ -180,7 +180,7 @@ namespace CMPTEditor.Source_Code
 
         public void Export()
         {
-            using (var dialog = new SaveFileDialog { Filter = ImportFilters["cmpt"], DefaultExt = "CMPT" })
+            using (var dialog = new SaveFileDialog { Filter = FileFilters["cmpt"], DefaultExt = "CMPT" })
             {
                 if (dialog.ShowDialog(this) == DialogResult.OK)
                 {
