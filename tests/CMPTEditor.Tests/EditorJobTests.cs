@@ -131,6 +131,13 @@ namespace CMPTEditor.Tests
                 ((LifeCycleDefinitionItem)reopened.SelectedLifeCycleDefinition).Guid, ((RevisionNamingItem)reopened.SelectedRevisionNaming).Guid, reopened.SelectedDefaultFolder });
             Assert.Equal(new[] { true, true, false, false, true }, new[] { reopened.AllowOverrideVaults, reopened.AllowOverrideLifecycle,
                 reopened.AllowOverrideRevisionNaming, reopened.AllowOverrideComponentNaming, reopened.AllowOverrideDefaultFolder });
+
+            var (unlinked, unlinkedView) = this.Open("H.CMPT", "<ComponentTemplate><DefaultFolder Value='Old' /></ComponentTemplate>");
+            unlinkedView.SelectedDefaultFolder = "New";
+            unlinkedView.AllowOverrideDefaultFolder = true;
+            Assert.True(unlinked.DoFileSave("CMPT"));
+            XElement folder = XElement.Load(unlinked.GetFileName()).Element("DefaultFolder");
+            Assert.Equal(new[] { "New", "true" }, new[] { (string)folder.Attribute("Value"), (string)folder.Attribute("AllowOverride") });
         }
 
         [Fact]
@@ -143,9 +150,26 @@ namespace CMPTEditor.Tests
             grid.BeginEdit(true);
             grid.EditingControl.Text = "Capacitor";
             grid.NotifyCurrentCellDirty(true);
-            typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Grid(view), new object[] { new KeyEventArgs(Keys.Control | Keys.S) });
+            Action<MainForm> pressCtrlS = v => typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Grid(v), new object[] { new KeyEventArgs(Keys.Control | Keys.S) });
+            pressCtrlS(view);
 
             Assert.Equal("Capacitor", (string)XElement.Load(document.GetFileName()).Element("ComponentTypes").Element("Row").Attribute("DefaultValue"));
+            Assert.False(document.GetModified());
+
+            grid.CurrentCell = grid.Rows[1].Cells[1];
+            grid.BeginEdit(true);
+            grid.CurrentCell = grid.Rows[2].Cells[1];
+            grid.BeginEdit(true);
+            ((ComboBox)grid.EditingControl).SelectedIndex = (int)ParamType.Capacitance;
+            pressCtrlS(view);
+            XElement saved = XElement.Load(document.GetFileName());
+            Assert.Equal(DataHelper.ParamTypeToContnetTypeGUID(ParamType.SCHLIB), (string)saved.Element("ModelLinks").Element("Row").Attribute("DataType"));
+            Assert.Equal(DataHelper.ParamTypeToParameterTypeGUID(ParamType.Capacitance), (string)saved.Element("Parameters").Element("Row").Attribute("ParamType"));
+
+            var (lost, lostView) = this.Open(null, null, Path.Combine(this.folder, "missing", "I.CMPT"));
+            lostView.AllowOverrideRevisionNaming = true;
+            Assert.Contains("DirectoryNotFoundException", Answer(() => pressCtrlS(lostView)));
+            Assert.True(lost.GetModified());
         }
 
         [Fact]
@@ -186,10 +210,12 @@ namespace CMPTEditor.Tests
         {
             var (document, view) = this.Open("A.CMPT", Template);
             string path = Path.Combine(this.folder, "F.CMPT");
+            view.AllowOverrideRevisionNaming = true;
 
             Answer(() => document.Export(), path);
 
             Assert.Equal(new[] { "Symbol", "PCBLIB" }, Names(XElement.Load(path), "ModelLinks"));
+            Assert.True(document.GetModified());
         }
 
         [Fact]

@@ -38,7 +38,7 @@ namespace CMPTEditor.Source_Code
         private readonly CheckBox componentNamingOverrideCheckBox = new CheckBox();
         private readonly CheckBox defaultFolderOverrideCheckBox = new CheckBox();
         private readonly DataGridView grid = new DataGridView { Dock = DockStyle.Fill, AutoGenerateColumns = false, AllowUserToAddRows = false, AllowUserToDeleteRows = false };
-        private readonly DataGridViewComboBoxColumn typeColumn = new DataGridViewComboBoxColumn();
+        private readonly DataGridViewComboBoxColumn typeColumn = new DataGridViewComboBoxColumn { CellTemplate = new ParamTypeCell() };
         private readonly List<IEDMS_Vault> vaults = new List<IEDMS_Vault>();
         private BindingList<ParameterWrapper> parameters;
         private List<ParameterWrapper> copiedRows = new List<ParameterWrapper>();

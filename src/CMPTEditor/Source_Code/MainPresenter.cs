@@ -160,8 +160,10 @@ namespace CMPTEditor.Source_Code
             {
                 // Saves through the server document, which raises OnFileSave and so reaches
                 // SaveToFile.
-                ServerDocument.DoFileSave("CMPT");
-                ServerDocument.SetModified(false);
+                if (ServerDocument.DoFileSave("CMPT"))
+                {
+                    ServerDocument.SetModified(false);
+                }
             }
         }
 
@@ -209,13 +211,66 @@ namespace CMPTEditor.Source_Code
                 // being written.
                 this.currentFilePath = filePath;
 
+                // 1. Lifecycle Definition
+                var tempGuid = View.SelectedLifeCycleDefinition != null ? ((LifeCycleDefinitionItem)View.SelectedLifeCycleDefinition).Guid : string.Empty;
+                IComponentTemplateLifecyleDefinition comp_1 = IComponentTemplateHelper.GetLifecycleDefinition(Template);
+                if (comp_1 != null)
+                {
+                    comp_1.SetLifecycleDefinitionGUID(tempGuid);
+                    comp_1.SetAllowOverride(View.AllowOverrideLifecycle);
+                }
+                else
+                {
+                    throw new Exception("Can't fetch IComponentTemplateLifecyleDefinition object");
+                }
+
+                // 2. Component numbering
+                tempGuid = View.SelectedComponentNaming;
+                IComponentTemplateItemNamingTemplate comp_2 = IComponentTemplateHelper.GetItemNamingTemplate(Template);
+                if (comp_2 != null)
+                {
+                    comp_2.SetItemNamingTemplate(tempGuid);
+                    comp_2.SetAllowOverride(View.AllowOverrideComponentNaming);
+                }
+                else
+                {
+                    throw new Exception("Can't fetch IComponentTemplateItemNamingTemplate object");
+                }
+
+                // 3. Revision Scheme
+                tempGuid = View.SelectedRevisionNaming != null ? ((RevisionNamingItem)View.SelectedRevisionNaming).Guid : string.Empty;
+                IComponentTemplateRevisionNamingScheme comp_3 = IComponentTemplateHelper.GetRevisionNamingScheme(Template);
+                if (comp_3 != null)
+                {
+                    comp_3.SetRevisionNamingSchemeGUID(tempGuid);
+                    comp_3.SetAllowOverride(View.AllowOverrideRevisionNaming);
+                }
+                else
+                {
+                    throw new Exception("Can't fetch IComponentTemplateRevisionNamingScheme object");
+                }
+
+                // 4. Component Folders
+                IComponentTemplateDefaultFolder comp_4 = IComponentTemplateHelper.GetDefaultFolder(Template);
+                if (comp_4 != null)
+                {
+                    comp_4.SetDefaultFolderGUID(View.SelectedDefaultFolder);
+                    comp_4.SetAllowOverride(View.AllowOverrideDefaultFolder);
+                }
+                else
+                {
+                    throw new Exception("Can't fetch IComponentTemplateDefaultFolder object");
+                }
+
+                // Runs after the view's choices are read above, because LoadVaults puts the
+                // template's values back into the view.
                 //Do we have a vault fetched? Try if not
                 if (this.CurrentVault == null)
                 {
                     this.LoadVaults();
                 }
 
-                // 1. Target Vault
+                // 5. Target Vault
                 Template.SetVersion("2.0.2");
                 IComponentTemplateVault component = IComponentTemplateHelper.GetTargetVault(Template);
                 if (component != null)
@@ -232,57 +287,6 @@ namespace CMPTEditor.Source_Code
                 else
                 {
                     throw new Exception("Can't fetch IComponentTemplateVault object");
-                }
-
-                // 2. Lifecycle Definition
-                var tempGuid = View.SelectedLifeCycleDefinition != null ? ((LifeCycleDefinitionItem)View.SelectedLifeCycleDefinition).Guid : string.Empty;
-                IComponentTemplateLifecyleDefinition comp_1 = IComponentTemplateHelper.GetLifecycleDefinition(Template);
-                if (comp_1 != null)
-                {
-                    comp_1.SetLifecycleDefinitionGUID(tempGuid);
-                    comp_1.SetAllowOverride(View.AllowOverrideLifecycle);
-                }
-                else
-                {
-                    throw new Exception("Can't fetch IComponentTemplateLifecyleDefinition object");
-                }
-
-                // 3. Component numbering
-                tempGuid = View.SelectedComponentNaming;
-                IComponentTemplateItemNamingTemplate comp_2 = IComponentTemplateHelper.GetItemNamingTemplate(Template);
-                if (comp_2 != null)
-                {
-                    comp_2.SetItemNamingTemplate(tempGuid);
-                    comp_2.SetAllowOverride(View.AllowOverrideComponentNaming);
-                }
-                else
-                {
-                    throw new Exception("Can't fetch IComponentTemplateItemNamingTemplate object");
-                }
-
-                // 4. Revision Scheme
-                tempGuid = View.SelectedRevisionNaming != null ? ((RevisionNamingItem)View.SelectedRevisionNaming).Guid : string.Empty;
-                IComponentTemplateRevisionNamingScheme comp_3 = IComponentTemplateHelper.GetRevisionNamingScheme(Template);
-                if (comp_3 != null)
-                {
-                    comp_3.SetRevisionNamingSchemeGUID(tempGuid);
-                    comp_3.SetAllowOverride(View.AllowOverrideRevisionNaming);
-                }
-                else
-                {
-                    throw new Exception("Can't fetch IComponentTemplateRevisionNamingScheme object");
-                }
-
-                // 5. Component Folders
-                IComponentTemplateDefaultFolder comp_4 = IComponentTemplateHelper.GetDefaultFolder(Template);
-                if (comp_4 != null)
-                {
-                    comp_4.SetDefaultFolderGUID(View.SelectedDefaultFolder);
-                    comp_4.SetAllowOverride(View.AllowOverrideDefaultFolder);
-                }
-                else
-                {
-                    throw new Exception("Can't fetch IComponentTemplateDefaultFolder object");
                 }
 
                 // The three template lists are emptied and rebuilt from the grid on every save. A
@@ -339,9 +343,11 @@ namespace CMPTEditor.Source_Code
 
                 success = this.Template.SaveComponentTemplateToFile(filePath);
 
-                // Runs even when SaveComponentTemplateToFile returns false, so the document is
-                // marked unmodified after a failed write as well.
-                this.ServerDocument.SetModified(false);
+                // A failed write, or an export to another file, leaves the document modified.
+                if (success && filePath == this.ServerDocument.GetFileName())
+                {
+                    this.ServerDocument.SetModified(false);
+                }
             }
             catch (Exception ex)
             {
