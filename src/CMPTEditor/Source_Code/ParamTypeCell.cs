@@ -13,6 +13,7 @@ namespace CMPTEditor.Source_Code
     /// </summary>
     public class ParamTypeCell : DataGridViewComboBoxCell
     {
+        #region public functions
         public override void InitializeEditingControl(int rowIndex, object initialFormattedValue, DataGridViewCellStyle dataGridViewCellStyle)
         {
             base.InitializeEditingControl(rowIndex, initialFormattedValue, dataGridViewCellStyle);
@@ -23,5 +24,6 @@ namespace CMPTEditor.Source_Code
         {
             return ((IEnumerable<KeyValuePair<ParamType, string>>)this.DataSource).First(t => t.Value == (string)formattedValue).Key;
         }
+        #endregion
     }
 }
