@@ -213,11 +213,11 @@ namespace CMPTEditor.Source_Code
 
                 // 1. Lifecycle Definition
                 var tempGuid = View.SelectedLifeCycleDefinition != null ? ((LifeCycleDefinitionItem)View.SelectedLifeCycleDefinition).Guid : string.Empty;
-                IComponentTemplateLifecyleDefinition comp_1 = IComponentTemplateHelper.GetLifecycleDefinition(Template);
-                if (comp_1 != null)
+                IComponentTemplateLifecyleDefinition lifecycleDefinition = IComponentTemplateHelper.GetLifecycleDefinition(Template);
+                if (lifecycleDefinition != null)
                 {
-                    comp_1.SetLifecycleDefinitionGUID(tempGuid);
-                    comp_1.SetAllowOverride(View.AllowOverrideLifecycle);
+                    lifecycleDefinition.SetLifecycleDefinitionGUID(tempGuid);
+                    lifecycleDefinition.SetAllowOverride(View.AllowOverrideLifecycle);
                 }
                 else
                 {
@@ -225,12 +225,11 @@ namespace CMPTEditor.Source_Code
                 }
 
                 // 2. Component numbering
-                tempGuid = View.SelectedComponentNaming;
-                IComponentTemplateItemNamingTemplate comp_2 = IComponentTemplateHelper.GetItemNamingTemplate(Template);
-                if (comp_2 != null)
+                IComponentTemplateItemNamingTemplate itemNamingTemplate = IComponentTemplateHelper.GetItemNamingTemplate(Template);
+                if (itemNamingTemplate != null)
                 {
-                    comp_2.SetItemNamingTemplate(tempGuid);
-                    comp_2.SetAllowOverride(View.AllowOverrideComponentNaming);
+                    itemNamingTemplate.SetItemNamingTemplate(View.SelectedComponentNaming);
+                    itemNamingTemplate.SetAllowOverride(View.AllowOverrideComponentNaming);
                 }
                 else
                 {
@@ -239,11 +238,11 @@ namespace CMPTEditor.Source_Code
 
                 // 3. Revision Scheme
                 tempGuid = View.SelectedRevisionNaming != null ? ((RevisionNamingItem)View.SelectedRevisionNaming).Guid : string.Empty;
-                IComponentTemplateRevisionNamingScheme comp_3 = IComponentTemplateHelper.GetRevisionNamingScheme(Template);
-                if (comp_3 != null)
+                IComponentTemplateRevisionNamingScheme revisionNamingScheme = IComponentTemplateHelper.GetRevisionNamingScheme(Template);
+                if (revisionNamingScheme != null)
                 {
-                    comp_3.SetRevisionNamingSchemeGUID(tempGuid);
-                    comp_3.SetAllowOverride(View.AllowOverrideRevisionNaming);
+                    revisionNamingScheme.SetRevisionNamingSchemeGUID(tempGuid);
+                    revisionNamingScheme.SetAllowOverride(View.AllowOverrideRevisionNaming);
                 }
                 else
                 {
@@ -251,11 +250,11 @@ namespace CMPTEditor.Source_Code
                 }
 
                 // 4. Component Folders
-                IComponentTemplateDefaultFolder comp_4 = IComponentTemplateHelper.GetDefaultFolder(Template);
-                if (comp_4 != null)
+                IComponentTemplateDefaultFolder defaultFolder = IComponentTemplateHelper.GetDefaultFolder(Template);
+                if (defaultFolder != null)
                 {
-                    comp_4.SetDefaultFolderGUID(View.SelectedDefaultFolder);
-                    comp_4.SetAllowOverride(View.AllowOverrideDefaultFolder);
+                    defaultFolder.SetDefaultFolderGUID(View.SelectedDefaultFolder);
+                    defaultFolder.SetAllowOverride(View.AllowOverrideDefaultFolder);
                 }
                 else
                 {
@@ -272,16 +271,16 @@ namespace CMPTEditor.Source_Code
 
                 // 5. Target Vault
                 Template.SetVersion("2.0.2");
-                IComponentTemplateVault component = IComponentTemplateHelper.GetTargetVault(Template);
-                if (component != null)
+                IComponentTemplateVault targetVault = IComponentTemplateHelper.GetTargetVault(Template);
+                if (targetVault != null)
                 {
-                    component.SetAllowOverride(View.AllowOverrideVaults);
+                    targetVault.SetAllowOverride(View.AllowOverrideVaults);
 
                     //We only allow to save templates with the current vault
                     if (CurrentVault != null)
                     {
                         this.Template.SetVaultGUID(CurrentVault.GetVaultGUID());
-                        component.SetVaultGUID(CurrentVault.GetVaultGUID());
+                        targetVault.SetVaultGUID(CurrentVault.GetVaultGUID());
                     }
                 }
                 else
