@@ -7,9 +7,9 @@ namespace CMPTEditor
     /// </summary>
     public class PluginFactory : IPluginFactory
     {
-        public object InvokePluginFactory(DXP.IClient a)
+        public object InvokePluginFactory(DXP.IClient client)
         {
-            DXP.GlobalVars.Client = a;
+            DXP.GlobalVars.Client = client;
             return new CMPTServer();
         }
     }

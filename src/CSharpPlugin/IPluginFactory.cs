@@ -8,6 +8,6 @@ namespace CSharpPlugin
         /// <summary>
         /// Called by the Delphi host with its client object to create the plugin instance.
         /// </summary>
-        object InvokePluginFactory(DXP.IClient a);
+        object InvokePluginFactory(DXP.IClient client);
     }
 }

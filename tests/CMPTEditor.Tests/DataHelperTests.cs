@@ -19,8 +19,8 @@ namespace CMPTEditor.Tests
         [Fact]
         public void ModelLinkContentTypesComeBackAndOthersReadAsText()
         {
-            Assert.Equal(ParamType.SCHLIB, DataHelper.ContentTypeGUIDToParamType(DataHelper.ParamTypeToContnetTypeGUID(ParamType.SCHLIB)));
-            Assert.Equal(ParamType.PCBLIB, DataHelper.ContentTypeGUIDToParamType(DataHelper.ParamTypeToContnetTypeGUID(ParamType.PCBLIB)));
+            Assert.Equal(ParamType.SCHLIB, DataHelper.ContentTypeGUIDToParamType(DataHelper.ParamTypeToContentTypeGUID(ParamType.SCHLIB)));
+            Assert.Equal(ParamType.PCBLIB, DataHelper.ContentTypeGUIDToParamType(DataHelper.ParamTypeToContentTypeGUID(ParamType.PCBLIB)));
             Assert.Equal(ParamType.Text, DataHelper.ContentTypeGUIDToParamType(DataHelper.ParamTypeToParameterTypeGUID(ParamType.SCHLIB)));
             Assert.Equal(ParamType.Text, DataHelper.ParameterTypeGUIDToParamType(Guid.NewGuid().ToString()));
             Assert.Equal(ParamType.Text, DataHelper.ParameterTypeGUIDToParamType(string.Empty));

@@ -44,7 +44,7 @@ namespace CMPTEditor.Tests
             "<ItemNamingTemplate Value=' ' /><RevisionNamingScheme Value='R2' /><DefaultFolder Value='Parts' AllowOverride='true' />" +
             "<Parameters><Row Name='Resistance' ParamType='" + DataHelper.ParamTypeToParameterTypeGUID(ParamType.Resistance) + "' DefaultValue='10k' IsHidden='true' />" +
             "<Row Name='Comment' IsReadOnly='true' /></Parameters>" +
-            "<ModelLinks><Row Name='Symbol' DataType='" + DataHelper.ParamTypeToContnetTypeGUID(ParamType.SCHLIB) + "' /></ModelLinks>" +
+            "<ModelLinks><Row Name='Symbol' DataType='" + DataHelper.ParamTypeToContentTypeGUID(ParamType.SCHLIB) + "' /></ModelLinks>" +
             "<ComponentTypes><Row Name='Kind' DefaultValue='Resistor' /></ComponentTypes></ComponentTemplate>";
 
         private static readonly string OtherTemplate =
@@ -163,7 +163,7 @@ namespace CMPTEditor.Tests
             ((ComboBox)grid.EditingControl).SelectedIndex = (int)ParamType.Capacitance;
             pressCtrlS(view);
             XElement saved = XElement.Load(document.GetFileName());
-            Assert.Equal(DataHelper.ParamTypeToContnetTypeGUID(ParamType.SCHLIB), (string)saved.Element("ModelLinks").Element("Row").Attribute("DataType"));
+            Assert.Equal(DataHelper.ParamTypeToContentTypeGUID(ParamType.SCHLIB), (string)saved.Element("ModelLinks").Element("Row").Attribute("DataType"));
             Assert.Equal(DataHelper.ParamTypeToParameterTypeGUID(ParamType.Capacitance), (string)saved.Element("Parameters").Element("Row").Attribute("ParamType"));
 
             var (lost, lostView) = this.Open(null, null, Path.Combine(this.folder, "missing", "I.CMPT"));

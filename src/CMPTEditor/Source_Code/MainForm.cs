@@ -167,9 +167,9 @@ namespace CMPTEditor.Source_Code
             this.grid.EndEdit();
         }
 
-        public void Import(string extenstion)
+        public void Import(string extension)
         {
-            using (var dialog = new OpenFileDialog { Filter = FileFilters[extenstion] })
+            using (var dialog = new OpenFileDialog { Filter = FileFilters[extension] })
             {
                 if (dialog.ShowDialog(this) == DialogResult.OK)
                 {

@@ -56,7 +56,7 @@ namespace CMPTEditor.Utilities
         /// <summary>
         /// Only SCHLIB and PCBLIB have a content type; any other type gets an empty GUID.
         /// </summary>
-        public static string ParamTypeToContnetTypeGUID(ParamType type)
+        public static string ParamTypeToContentTypeGUID(ParamType type)
         {
             string guid;
             return ContentTypeGUIDs.TryGetValue(type, out guid) ? guid : string.Empty;

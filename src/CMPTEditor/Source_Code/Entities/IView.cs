@@ -79,7 +79,7 @@ namespace CMPTEditor.Source_Code.Entities
        /// <summary>
        /// The extension argument selects which file type the import dialog offers.
        /// </summary>
-       void Import(String extenstion);
+       void Import(String extension);
        void Export();
        #endregion
 
